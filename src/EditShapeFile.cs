@@ -238,7 +238,7 @@ namespace SampleApps
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
 
             //Set MapUnit
-            map1.MapUnit = MapLengthUnits.Mile;
+            map1.MapUnit = MapLengthUnits.DecimalDegree;
 
             // add a spacial layer to layers collection
             LoadTexasLayer();

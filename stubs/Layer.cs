@@ -14,7 +14,7 @@ using XrossOne.Drawing;
 
 namespace MapSuite
 {
-    public enum MapLengthUnits { DecimalDegree, Mile }
+    public enum MapLengthUnits { DecimalDegree }
 
     public enum ThresholdUnits { MapUnit }
 

@@ -16,8 +16,6 @@ namespace MapSuite.PocketPCEdition
 
     public class Map : Control
     {
-        private const double MilesPerDegree = 69.09;
-
         private Coordinate pressed;
         private readonly List<Coordinate> polygon = new List<Coordinate>();
 
@@ -46,7 +44,7 @@ namespace MapSuite.PocketPCEdition
             base.OnPaint(e);
             if (CurrentExtent == null) return;
             // A threshold is in force when its min..max holds the extent's width in the map's unit.
-            double width = CurrentExtent.Width * (MapUnit == MapLengthUnits.Mile ? MilesPerDegree : 1);
+            double width = CurrentExtent.Width;
             foreach (Layer layer in Layers)
                 foreach (Threshold threshold in layer.Thresholds.Where(t => t.Min <= width && width <= t.Max))
                     foreach (SymbolRenderer renderer in threshold.SymbolRenderers)
